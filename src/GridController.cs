@@ -114,7 +114,7 @@ public class GridController : MonoBehaviour
     /// </summary>
     public void RecommendMoveToEnemy(UnitController enemy)
     {
-        if (enemy.EnemyAiBehavior == UnitController.AIBehavior.WanderPassively)
+        if (enemy.EnemyAiBehavior == UnitController.AIBehavior.Wander)
         {
             WalkAroundAimlessly(enemy);
         }

@@ -57,9 +57,9 @@ public class PowerUp : MonoBehaviour
             destinationSpot.SetParent(_powerUpTextParent);
             var floatingText = FT.GetComponent<FloatingText>();
 
-            // Only ElixirSpeed gets its own text; every other power-up type shows the magnetic
+            // Only SpeedBoost gets its own text; every other power-up type shows the magnetic
             // message.
-            if (_typeOfPowerUp == UnitController.PowerUps.ElixirSpeed)
+            if (_typeOfPowerUp == UnitController.PowerUps.SpeedBoost)
             {
                 floatingText.UpdateText("Speed Up!", FloatingText.ColorType.Neutral);
             }

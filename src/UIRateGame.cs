@@ -164,6 +164,7 @@ public class UIRateGame : MonoBehaviour
 
 	public void UIRateGameDisplayIOS ()
 	{
+		UnityEngine.iOS.Device.RequestStoreReview ();
 	}
 
 	public void Yes ()

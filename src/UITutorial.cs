@@ -93,6 +93,12 @@ public class UITutorial : MonoBehaviour
 			return;
 		}
 
+		// The options' tutorial toggle off skips the tutorial and goes straight to the countdown.
+		if (!SaveGameController.Instance.SaveGameData.TutorialEnabled) {
+			this._uiCountdown.CountdownGamePlay ();
+			return;
+		}
+
 		if (_displayType == DisplayType.FirstLaunch) {
 			if (GameController.Instance.GamePlayCounter <= 1) {
 				this._uiController.UITutorial ();

@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// One square of the grid. Its trigger collider keeps the units and chests standing in it (hitboxes
+/// and sensors don't count), tells each unit that enters which square it is in, and reports the
+/// player's square to the grid controller.
+/// </summary>
+[DisallowMultipleComponent]
+public class GridSquare : MonoBehaviour
+{
+    [SerializeField] private bool _legalSpawningSquare;
+    private List<GameObject> _containedObjects = new List<GameObject>();
+    private GridController _gridController;
+
+    public int GridIndex { get; set; }
+    public bool LegalSpawningSquare => _legalSpawningSquare;
+    public bool ContainsPlayer => _containedObjects.Exists(o => o.CompareTag("Player"));
+
+    private void Awake()
+    {
+        _gridController = GetComponentInParent<GridController>();
+    }
+
+    private void OnTriggerEnter2D(Collider2D other)
+    {
+        UnitController unitController = other.GetComponent<UnitController>();
+        if (!unitController && !other.GetComponent<Chest>())
+        {
+            return;
+        }
+
+        if (!_containedObjects.Contains(other.gameObject))
+        {
+            _containedObjects.Add(other.gameObject);
+        }
+
+        if (unitController)
+        {
+            unitController.SetGridIndex(GridIndex);
+            if (other.CompareTag("Player"))
+            {
+                _gridController.UpdatePlayerLocation(other.transform.position, GridIndex);
+            }
+        }
+    }
+
+    private void OnTriggerExit2D(Collider2D other)
+    {
+        _containedObjects.Remove(other.gameObject);
+    }
+
+    public bool IsEmpty()
+    {
+        return _containedObjects.Count == 0;
+    }
+
+    public bool OnlyContainsTheObjectInQuestion(GameObject objectInQuestion)
+    {
+        return _containedObjects.Count == 1 && _containedObjects[0] == objectInQuestion;
+    }
+
+    public bool ContainsChestWorthMovingTowards()
+    {
+        return _containedObjects.Exists(o => o.GetComponent<Chest>() && o.GetComponent<Chest>().IsWorthMovingTowards());
+    }
+
+    public Vector3 ChestPositionVector3()
+    {
+        return _containedObjects.Find(o => o.GetComponent<Chest>()).transform.position;
+    }
+
+    public void RemoveObject(GameObject objectToRemove)
+    {
+        _containedObjects.Remove(objectToRemove);
+    }
+}
