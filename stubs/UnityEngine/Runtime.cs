@@ -83,7 +83,16 @@ namespace UnityEngine
         public static string version { get; set; } = "1.0";
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
-        public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "knights-save");
+        private static string _persistentDataPath = Path.Combine(Path.GetTempPath(), "knights-save");
+
+        /// <summary>
+        /// A folder that exists; the host may point it elsewhere.
+        /// </summary>
+        public static string persistentDataPath
+        {
+            get => Directory.CreateDirectory(_persistentDataPath).FullName;
+            set => _persistentDataPath = value;
+        }
 
         public static void OpenURL(string url)
         {

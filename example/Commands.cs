@@ -1,0 +1,203 @@
+// The host's side of play: runs frames of 1/60 s and turns typed commands into the input Unity
+// would get from a keyboard, a finger or the inspector, and prints what the screen shows.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using Sirenix.OdinInspector;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Commands
+{
+    public const float FrameTime = 1f / 60f;
+
+    public static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            EngineHost.Step(FrameTime);
+        }
+    }
+
+    /// <summary>
+    /// Runs one command line; an unknown or malformed one prints how the commands go.
+    /// </summary>
+    public static void Run(string line)
+    {
+        string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+        {
+            return;
+        }
+
+        string rest = string.Join(' ', words.Skip(1));
+        try
+        {
+            switch (words[0])
+            {
+                case "wait":
+                    Frames(int.Parse(words[1]));
+                    return;
+                case "key":
+                    Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true), int.Parse(words[2]));
+                    return;
+                case "tap":
+                    Touch(new Vector2(Number(words[1]), Number(words[2])), 1);
+                    return;
+                case "hold":
+                    Touch(new Vector2(Number(words[1]), Number(words[2])), int.Parse(words[3]));
+                    return;
+                case "click":
+                    Click(rest);
+                    return;
+                case "slide":
+                    Slide(string.Join(' ', words.Skip(1).Take(words.Length - 2)), Number(words[^1]));
+                    return;
+                case "toggle":
+                    Toggle(rest);
+                    return;
+                case "call":
+                    Call(words[1], words[2], words.Length > 3 ? words[3] : null);
+                    return;
+                case "show":
+                    Show();
+                    return;
+            }
+        }
+        catch (ArgumentException e) when (e.Message.StartsWith("nothing visible"))
+        {
+            Console.WriteLine(e.Message);
+            return;
+        }
+        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is OverflowException)
+        {
+        }
+
+        Console.WriteLine("commands: wait N | key A|D|W|S|L|K N | tap X Y | hold X Y N | click NAME | slide NAME V | toggle NAME | call NAME METHOD [ARG] | show");
+    }
+
+    public static void Key(KeyCode key, int frames)
+    {
+        EngineHost.HeldKeys.Add(key);
+        Frames(frames);
+        EngineHost.HeldKeys.Remove(key);
+    }
+
+    /// <summary>
+    /// A finger on the screen point for the frames given: it begins on the first and stays still on
+    /// the rest.
+    /// </summary>
+    public static void Touch(Vector2 screenPoint, int frames)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            EngineHost.Touches.Clear();
+            EngineHost.Touches.Add(new Touch { position = screenPoint, phase = i == 0 ? TouchPhase.Began : TouchPhase.Stationary });
+            EngineHost.Step(FrameTime);
+        }
+
+        EngineHost.Touches.Clear();
+    }
+
+    /// <summary>
+    /// Where a world point shows on the screen, through the main camera.
+    /// </summary>
+    public static Vector2 ScreenPoint(Vector3 world)
+    {
+        Camera camera = Camera.main;
+        float halfHeight = camera.orthographicSize;
+        float halfWidth = halfHeight * UnityEngine.Screen.width / UnityEngine.Screen.height;
+        Vector3 offset = world - camera.transform.position;
+        return new Vector2((offset.x / halfWidth + 1f) / 2f * UnityEngine.Screen.width, (offset.y / halfHeight + 1f) / 2f * UnityEngine.Screen.height);
+    }
+
+    /// <summary>
+    /// A press on the visible button of that name, as a finger gives it; a button that is not
+    /// interactable does nothing.
+    /// </summary>
+    public static void Click(string name)
+    {
+        Button button = Visible<Button>(name);
+        if (button != null && button.interactable)
+        {
+            foreach (IPointerDownHandler handler in button.GetComponents<IPointerDownHandler>())
+            {
+                handler.OnPointerDown(new PointerEventData { position = button.transform.position });
+            }
+
+            button.onClick.Invoke();
+        }
+
+        EngineHost.Step(FrameTime);
+    }
+
+    public static void Slide(string name, float value)
+    {
+        Visible<Slider>(name).value = value;
+        EngineHost.Step(FrameTime);
+    }
+
+    public static void Toggle(string name)
+    {
+        UnityEngine.UI.Toggle toggle = Visible<UnityEngine.UI.Toggle>(name);
+        toggle.isOn = !toggle.isOn;
+        EngineHost.Step(FrameTime);
+    }
+
+    /// <summary>
+    /// Runs an inspector [Button] method of the object of that name, by its method name or label.
+    /// </summary>
+    public static void Call(string objectName, string method, string argument)
+    {
+        foreach (Component component in EngineHost.SceneObjects.Where(g => g.name == objectName).SelectMany(g => g.GetComponents<Component>()))
+        {
+            MethodInfo info = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .FirstOrDefault(m => m.GetCustomAttribute<ButtonAttribute>() is ButtonAttribute b && (m.Name == method || b.Name?.Replace(" ", "") == method));
+            if (info != null)
+            {
+                object[] arguments = info.GetParameters().Select(p => Convert.ChangeType(argument, p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+                info.Invoke(component, arguments);
+                return;
+            }
+        }
+
+        Console.WriteLine("no inspector button " + method + " on " + objectName);
+    }
+
+    /// <summary>
+    /// The top screen, then each visible label, button and world sprite.
+    /// </summary>
+    public static void Show()
+    {
+        Console.WriteLine("ui: " + UnityEngine.Object.FindObjectOfType<UIController>().ActiveUI);
+        foreach (GameObject gameObject in EngineHost.SceneObjects.Where(g => g.activeInHierarchy))
+        {
+            if (gameObject.GetComponent<TextMeshProUGUI>() is TextMeshProUGUI label && !string.IsNullOrEmpty(label.text))
+            {
+                Console.WriteLine("label " + gameObject.name + ": " + label.text);
+            }
+
+            if (gameObject.GetComponent<Button>() != null)
+            {
+                Console.WriteLine("button " + gameObject.name);
+            }
+
+            if (gameObject.GetComponent<SpriteRenderer>() is SpriteRenderer sprite && gameObject.GetComponentInParent<RectTransform>() == null)
+            {
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "sprite {0} {1} at ({2:F2}, {3:F2}) alpha {4:F2}", gameObject.name,
+                    sprite.sprite?.name, gameObject.transform.position.x, gameObject.transform.position.y, sprite.color.a));
+            }
+        }
+    }
+
+    public static T Visible<T>(string name) where T : Component
+    {
+        return EngineHost.SceneObjects.Where(g => g.name == name && g.activeInHierarchy).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null)
+            ?? throw new ArgumentException("nothing visible named " + name);
+    }
+
+    private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+}
