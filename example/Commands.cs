@@ -60,7 +60,7 @@ public static class Commands
                     Toggle(rest);
                     return;
                 case "call":
-                    Call(words[1], words[2], words.Length > 3 ? words[3] : null);
+                    Call(words.Skip(1).ToArray());
                     return;
                 case "show":
                     Show();
@@ -148,8 +148,24 @@ public static class Commands
     }
 
     /// <summary>
-    /// Runs an inspector [Button] method of the object of that name, by its method name or label.
+    /// Runs an inspector [Button] method of the object of that name, by its method name or label;
+    /// the name may hold spaces.
     /// </summary>
+    public static void Call(string[] words)
+    {
+        for (int split = words.Length - 1; split > 0; split--)
+        {
+            string objectName = string.Join(' ', words.Take(split));
+            if (EngineHost.SceneObjects.Any(g => g.name == objectName))
+            {
+                Call(objectName, words[split], split + 1 < words.Length ? words[split + 1] : null);
+                return;
+            }
+        }
+
+        throw new ArgumentException("nothing visible named " + string.Join(' ', words));
+    }
+
     public static void Call(string objectName, string method, string argument)
     {
         foreach (Component component in EngineHost.SceneObjects.Where(g => g.name == objectName).SelectMany(g => g.GetComponents<Component>()))
