@@ -37,7 +37,14 @@ public class GridSquare : MonoBehaviour
 
         if (unitController)
         {
+            // A step ends on entering a square: an AI unit goes idle, which asks the grid for its
+            // next step.
             unitController.SetGridIndex(GridIndex);
+            if (unitController.IsAiControlled)
+            {
+                unitController.MakeAIRecommendation(UnitController.UnitAction.Idle);
+            }
+
             if (other.CompareTag("Player"))
             {
                 _gridController.UpdatePlayerLocation(other.transform.position, GridIndex);
