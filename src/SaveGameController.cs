@@ -16,6 +16,7 @@ public class SaveGameController : MonoBehaviour
     public SaveGameData SaveGameData;
 
     private bool _hacked;
+    private UIInfo _uiInfo;
 
     private string SavePath
     {
@@ -35,6 +36,8 @@ public class SaveGameController : MonoBehaviour
             return;
         }
 
+        // Looked up while every screen is still active; the screens hide themselves in Start.
+        _uiInfo = FindObjectOfType<UIInfo>();
         LoadGame();
     }
 
@@ -78,6 +81,6 @@ public class SaveGameController : MonoBehaviour
 
     private void DisplayHacked()
     {
-        FindObjectOfType<UIInfo>().Hacked();
+        _uiInfo.Hacked();
     }
 }

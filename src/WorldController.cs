@@ -303,6 +303,8 @@ public class WorldController : MonoBehaviour
         _pauseText.SetActive(false);
 
         _crownSwapping = false;
+        // The crown check that found the own crown also queued a new swap; it must not pause again.
+        CancelInvoke("InvokedCrownSwap");
         GameController.Instance.ResumeGame();
         for (int i = 0; i < _enemyList.Count; i++)
         {
