@@ -8,7 +8,8 @@ using AI = UnitController.AIBehavior;
 
 public class FieldTests : TestScene
 {
-    private static readonly Vector2 Left = new Vector2(130, 200), Right = new Vector2(370, 200), A = new Vector2(1650, 180), B = new Vector2(1800, 320);
+    private static readonly Vector2 Left = new Vector2(130, 200), Right = new Vector2(370, 200), Up = new Vector2(250, 320),
+        A = new Vector2(1650, 180), B = new Vector2(1800, 320);
 
     private static UnitController Knight => Find<UnitController>("Player Knight");
 
@@ -45,6 +46,7 @@ public class FieldTests : TestScene
         Assert.Equal(UIController.UIType.Game, ActiveUI);
 
         BreakAllChests();
+        // The continue offer shows after 1.75 s and gives way to game over 5 s later.
         Seconds(7f);
         Assert.Equal(UIController.UIType.GameOver, ActiveUI);
         Commands.Click("Replay");
@@ -67,9 +69,10 @@ public class FieldTests : TestScene
 
         if (keys) Commands.Key(KeyCode.A, 30); else Commands.Touch(Left, 30);
         Assert.Equal(-1f, Knight.transform.position.x, 3);
-        if (keys) Commands.Key(KeyCode.W, 60); else Commands.Touch(new Vector2(250, 320), 60);
+        if (keys) Commands.Key(KeyCode.W, 60); else Commands.Touch(Up, 60);
 
-        Assert.Equal(new Vector3(-1f, -4f, 0f), Knight.transform.position, new Near());
+        Assert.Equal(-1f, Knight.transform.position.x, 3);
+        Assert.Equal(-4f, Knight.transform.position.y, 3);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -93,11 +96,12 @@ public class FieldTests : TestScene
     }
 
     [Theory]
-    [InlineData(UnitController.UnitType.RedKnight, 1f, 0f)]
-    [InlineData(UnitController.UnitType.YellowKnight, 2f, 1.5f)]
-    [InlineData(UnitController.UnitType.GreenKnight, 5f, 0f)]
-    public void SpecialKillsAnEnemyTheKnightsWay(UnitController.UnitType type, float enemyDistance, float dash)
+    [InlineData(UnitController.UnitType.RedKnight, 1f, 0f, true)]      // spin
+    [InlineData(UnitController.UnitType.YellowKnight, 2f, 1.5f, false)] // dash at 6 units/s for the attack's 0.25 s
+    [InlineData(UnitController.UnitType.GreenKnight, 5f, 0f, true)]    // gem flies right
+    public void SpecialKillsAnEnemyTheKnightsWay(UnitController.UnitType type, float enemyDistance, float dash, bool tap)
     {
+        // As PlayerController.TakeControlOfEnemy turns the knight into the enemy it takes.
         Play();
         Knight.Setup(Knight.transform.position, type);
         Commands.Touch(Right, 1);
@@ -105,7 +109,7 @@ public class FieldTests : TestScene
         UnitController enemy = Enemies[0];
         enemy.transform.position = start + new Vector3(enemyDistance, 0f, 0f);
 
-        Commands.Key(KeyCode.K, 1);
+        if (tap) Commands.Touch(B, 1); else Commands.Key(KeyCode.K, 1);
         Seconds(0.8f);
 
         Assert.InRange(Knight.transform.position.x - start.x, dash - 0.01f, dash + 0.15f);
@@ -126,6 +130,7 @@ public class FieldTests : TestScene
 
         Seconds(1.3f);
 
+        // The attacker only hits if it turned left from its spawn facing (down).
         Assert.False(Knight.Dead);
         Assert.True(Find<RectTransform>("Health 2").localScale.x < 1f);
         Assert.Equal(Vector3.one, Find<RectTransform>("Health 0").localScale);
@@ -198,6 +203,7 @@ public class FieldTests : TestScene
     public void WaveSizeGrowsPastScoresTenTwentyAndThirty(int score, int size)
     {
         Play();
+        // The next wave comes once the field is empty.
         foreach (UnitController enemy in Enemies)
         {
             enemy.TakeDamage(999f, false);
@@ -208,12 +214,5 @@ public class FieldTests : TestScene
 
         Assert.Equal(size, Enemies.Length);
         Assert.Empty(EngineHost.Exceptions);
-    }
-
-    private class Near : System.Collections.Generic.IEqualityComparer<Vector3>
-    {
-        public bool Equals(Vector3 a, Vector3 b) => (a - b).magnitude < 0.01f;
-
-        public int GetHashCode(Vector3 v) => 0;
     }
 }
