@@ -313,6 +313,18 @@ public class ScreenTests : TestScene
     }
 
     [Fact]
+    public void OnIPhoneTheGameOverAsksForTheStoreReview()
+    {
+        LoseGames(5);
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        LoseGame();
+
+        Assert.Equal(UI.GameOver, ActiveUI);
+        Assert.Contains("iOS: store review requested", Output);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
     public void RatingSendsHighStarsToTheStoreAndLowOnesToMail()
     {
         LoseGames(5);
