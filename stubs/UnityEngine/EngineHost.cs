@@ -62,7 +62,7 @@ namespace UnityEngine
             Touches.Clear();
             Exceptions.Clear();
             _time = _unscaledTime = _fixedTime = 0;
-            Time.time = Time.unscaledTime = Time.fixedTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
+            Time.fixedTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
             Time.timeScale = 1f;
             Time.frameCount = 0;
             _loaded = false;
@@ -110,8 +110,6 @@ namespace UnityEngine
             Time.deltaTime = seconds * Time.timeScale;
             _time += Time.deltaTime;
             _unscaledTime += seconds;
-            Time.time = (float)_time;
-            Time.unscaledTime = (float)_unscaledTime;
 
             RunStarts();
             while (_fixedTime + Time.fixedDeltaTime <= _time + 1e-6)

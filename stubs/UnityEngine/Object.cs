@@ -226,8 +226,6 @@ namespace UnityEngine
                 EngineHost.EnabledChanged(this);
             }
         }
-
-        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -238,7 +236,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutine(this, routine, null);
         public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutine(this, null, routine);
-        public void StopAllCoroutines() => EngineHost.StopCoroutine(this, null, null);
     }
 
     public class ScriptableObject : Object

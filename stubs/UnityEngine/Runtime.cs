@@ -12,8 +12,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
@@ -122,7 +120,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
     }
 
@@ -221,20 +218,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public float volume = 1f;
-        public AudioClip clip;
-        public bool loop;
-
-        public bool isPlaying { get; private set; }
-
-        public void Play()
-        {
-            isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
-        }
 
         public void PlayOneShot(AudioClip clip)
         {
@@ -335,14 +318,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class SpaceAttribute : Attribute
     {
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header)
-        {
-        }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
