@@ -139,6 +139,21 @@ public class FieldTests : TestScene
     }
 
     [Fact]
+    public void AnEnemyAsksForANewStepOnEachSquareItEnters()
+    {
+        Play();
+        UnitController enemy = Enemies[0];
+        Enemies[1].gameObject.SetActive(false);
+        // From the top-left corner the nearest chest lies right and down; one straight walk can't reach it.
+        enemy.Setup(GameScene.SquareCentre(0, 0), UnitController.UnitType.RedKnight, AI.OnlyTargetChest);
+        Seconds(4f);
+
+        Assert.True(enemy.transform.position.x > -9.9f && enemy.transform.position.y < 3f);
+        Assert.NotEqual(0, enemy.GridIndex);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
     public void ChestLosesASpriteStepEveryTwoHitsBreaksOnTheTenthAndTheLastOneEndsTheGame()
     {
         Play();
