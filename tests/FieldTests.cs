@@ -196,6 +196,7 @@ public class FieldTests : TestScene
     [InlineData(AI.OnlyTargetChest, 0, 0, 0, 1, Action.WalkDown)]  // top-left corner; a square holding a unit is skipped
     [InlineData(AI.OnlyTargetChest, 2, 2, 3, 2, Action.Idle)]      // no step left toward the chest
     [InlineData(AI.SeekPlayer, 4, 5, 2, 9, Action.WalkDown)]       // the player's square is kept
+    [InlineData(AI.Wander, 0, 0, 0, 1, Action.WalkDown)]           // wandering takes the one free neighbour
     public void GridRecommendsAStepTowardTheTarget(AI behaviour, int row, int column, int blockRow, int blockColumn, Action expected)
     {
         Play();
