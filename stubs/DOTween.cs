@@ -415,42 +415,22 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
         {
-            return DOTween.To(target, duration, relative =>
-            {
-                float start = target.color.a;
-                float end = relative ? start + endValue : endValue;
-                return progress => target.color = WithAlpha(target.color, start + (end - start) * progress);
-            });
+            return Fade(target, () => target.color, color => target.color = color, endValue, duration);
         }
 
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
-            return DOTween.To(target, duration, relative =>
-            {
-                float start = target.color.a;
-                float end = relative ? start + endValue : endValue;
-                return progress => target.color = WithAlpha(target.color, start + (end - start) * progress);
-            });
+            return Fade(target, () => target.color, color => target.color = color, endValue, duration);
         }
 
         public static Tweener DOColor(this SpriteRenderer target, Color endValue, float duration)
         {
-            return DOTween.To(target, duration, relative =>
-            {
-                Color start = target.color;
-                Color end = relative ? Add(start, endValue) : endValue;
-                return progress => target.color = Lerp(start, end, progress);
-            });
+            return ToColor(target, () => target.color, color => target.color = color, endValue, duration);
         }
 
         public static Tweener DOColor(this Graphic target, Color endValue, float duration)
         {
-            return DOTween.To(target, duration, relative =>
-            {
-                Color start = target.color;
-                Color end = relative ? Add(start, endValue) : endValue;
-                return progress => target.color = Lerp(start, end, progress);
-            });
+            return ToColor(target, () => target.color, color => target.color = color, endValue, duration);
         }
 
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
@@ -549,6 +529,26 @@ namespace DG.Tweening
                 wave *= elasticity;
             }
             return vibrato > 0 ? wave * (1f - progress) : wave;
+        }
+
+        private static Tweener Fade(Object target, System.Func<Color> get, System.Action<Color> set, float endValue, float duration)
+        {
+            return DOTween.To(target, duration, relative =>
+            {
+                float start = get().a;
+                float end = relative ? start + endValue : endValue;
+                return progress => set(WithAlpha(get(), start + (end - start) * progress));
+            });
+        }
+
+        private static Tweener ToColor(Object target, System.Func<Color> get, System.Action<Color> set, Color endValue, float duration)
+        {
+            return DOTween.To(target, duration, relative =>
+            {
+                Color start = get();
+                Color end = relative ? Add(start, endValue) : endValue;
+                return progress => set(Lerp(start, end, progress));
+            });
         }
 
         private static Color WithAlpha(Color color, float alpha)
