@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// One square of the grid. Its trigger collider keeps the units and chests standing in it (hitboxes
-/// and sensors don't count), tells each unit that enters which square it is in, and reports the
-/// player's square to the grid controller.
+/// and sensors don't count), tells each unit whose centre crosses into it which square it is in,
+/// and reports the player's square to the grid controller.
 /// </summary>
 [DisallowMultipleComponent]
 public class GridSquare : MonoBehaviour
@@ -12,6 +12,7 @@ public class GridSquare : MonoBehaviour
     [SerializeField] private bool _legalSpawningSquare;
     private List<GameObject> _containedObjects = new List<GameObject>();
     private GridController _gridController;
+    private BoxCollider2D _boxCollider2D;
 
     public int GridIndex { get; set; }
     public bool LegalSpawningSquare => _legalSpawningSquare;
@@ -20,6 +21,7 @@ public class GridSquare : MonoBehaviour
     private void Awake()
     {
         _gridController = GetComponentInParent<GridController>();
+        _boxCollider2D = GetComponent<BoxCollider2D>();
     }
 
     private void OnTriggerEnter2D(Collider2D other)
@@ -35,20 +37,30 @@ public class GridSquare : MonoBehaviour
             _containedObjects.Add(other.gameObject);
         }
 
-        if (unitController)
-        {
-            // A step ends on entering a square: an AI unit goes idle, which asks the grid for its
-            // next step.
-            unitController.SetGridIndex(GridIndex);
-            if (unitController.IsAiControlled)
-            {
-                unitController.MakeAIRecommendation(UnitController.UnitAction.Idle);
-            }
+        OnTriggerStay2D(other);
+    }
 
-            if (other.CompareTag("Player"))
-            {
-                _gridController.UpdatePlayerLocation(other.transform.position, GridIndex);
-            }
+    /// <summary>
+    /// A unit is in the square its centre stands in. Its centre crossing in here ends its step: an
+    /// AI unit goes idle, which asks the grid for its next step.
+    /// </summary>
+    private void OnTriggerStay2D(Collider2D other)
+    {
+        UnitController unitController = other.GetComponent<UnitController>();
+        if (!unitController || unitController.GridIndex == GridIndex || !_boxCollider2D.OverlapPoint(other.transform.position))
+        {
+            return;
+        }
+
+        unitController.SetGridIndex(GridIndex);
+        if (unitController.IsAiControlled)
+        {
+            unitController.MakeAIRecommendation(UnitController.UnitAction.Idle);
+        }
+
+        if (other.CompareTag("Player"))
+        {
+            _gridController.UpdatePlayerLocation(other.transform.position, GridIndex);
         }
     }
 

@@ -139,17 +139,17 @@ public class FieldTests : TestScene
     }
 
     [Fact]
-    public void AnEnemyAsksForANewStepOnEachSquareItEnters()
+    public void AnEnemyWalksSquareBySquareToAChestAndHitsIt()
     {
         Play();
         UnitController enemy = Enemies[0];
         Enemies[1].gameObject.SetActive(false);
-        // From the top-left corner the nearest chest lies right and down; one straight walk can't reach it.
+        // From the top-left corner the nearest chest (4 2) lies six squares right and down, a step of
+        // about a second each.
         enemy.Setup(GameScene.SquareCentre(0, 0), UnitController.UnitType.RedKnight, AI.OnlyTargetChest);
-        Seconds(4f);
+        Seconds(8f);
 
-        Assert.True(enemy.transform.position.x > -9.9f && enemy.transform.position.y < 3f);
-        Assert.NotEqual(0, enemy.GridIndex);
+        Assert.NotEqual("chest 4", Find<SpriteRenderer>("Chest 4 2").sprite.name);
         Assert.Empty(EngineHost.Exceptions);
     }
 

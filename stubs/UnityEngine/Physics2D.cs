@@ -35,6 +35,12 @@ namespace UnityEngine
 
             return BoxCircle(this, (CircleCollider2D)other);
         }
+
+        public bool OverlapPoint(Vector2 point)
+        {
+            Vector2 d = point - Centre;
+            return Mathf.Abs(d.x) < size.x / 2f && Mathf.Abs(d.y) < size.y / 2f;
+        }
     }
 
     public class CircleCollider2D : Collider2D
