@@ -8,6 +8,7 @@ using UnityEngine;
 public class WorldController : MonoBehaviour
 {
     private UIController _uiController;
+    private UIPause _uiPause;
     private UIViewScore _uiViewScore;
     private UIViewCoin _uiViewCoin;
     private GridController _gridController;
@@ -50,6 +51,7 @@ public class WorldController : MonoBehaviour
         _playerController = FindObjectOfType<PlayerController>();
         _gridController = FindObjectOfType<GridController>();
         _uiController = FindObjectOfType<UIController>();
+        _uiPause = FindObjectOfType<UIPause>();
         _uiViewScore = FindObjectOfType<UIViewScore>();
         _uiViewCoin = FindObjectOfType<UIViewCoin>();
 
@@ -80,6 +82,7 @@ public class WorldController : MonoBehaviour
                 {
                     // -= IF Game Not Over..... =-
                     _playingGameOver = true;
+                    _uiPause.SetPause(false);
 
                     for (int i = 0; i < _enemyList.Count; i++)
                     {
@@ -182,6 +185,7 @@ public class WorldController : MonoBehaviour
         _playerController.PlayerStartGame();
         AdController.Instance.DisplayBanner();
         _playingGameOver = false;
+        _uiPause.SetPause(true);
     }
 
     /// <summary>
@@ -200,6 +204,7 @@ public class WorldController : MonoBehaviour
 
         _playerController.PlayerStartGame();
         AdController.Instance.DisplayBanner();
+        _uiPause.SetPause(true);
     }
 
     /// <summary>

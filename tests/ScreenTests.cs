@@ -197,16 +197,29 @@ public class ScreenTests : TestScene
     }
 
     [Fact]
-    public void PauseStopsTheGameUntilResume()
+    public void PauseStopsTheGameUntilResumeAndOnlyDuringPlay()
     {
-        Play();
+        // The HUD's button as the game takes its press, whatever screen is up.
+        Button pause = Get<Button>("Pause");
+        pause.onClick.Invoke();
+        Assert.Equal(UI.MainMenu, ActiveUI);
+        Commands.Click("Play");
+        Commands.Click("Start");
+        pause.onClick.Invoke();
+        Assert.Equal(UI.Countdown, ActiveUI);
+        Seconds(3.1f);
+        Assert.Equal(UI.Game, ActiveUI);
+
         Commands.Click("Pause");
         Assert.Equal(UI.Pause, ActiveUI);
         Assert.Equal(0f, Time.timeScale);
-
         Commands.Click("Resume");
         Assert.Equal(UI.Game, ActiveUI);
         Assert.Equal(1f, Time.timeScale);
+
+        LoseGame();
+        pause.onClick.Invoke();
+        Assert.Equal(UI.GameOver, ActiveUI);
         Assert.Empty(EngineHost.Exceptions);
     }
 
