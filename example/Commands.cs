@@ -209,10 +209,18 @@ public static class Commands
         }
     }
 
+    /// <summary>
+    /// The visible control of that name on the top screen (the HUD while no screen is up) or on the
+    /// backdrop: as in the game, nothing below them takes a press.
+    /// </summary>
     public static T Visible<T>(string name) where T : Component
     {
-        return EngineHost.SceneObjects.Where(g => g.name == name && g.activeInHierarchy).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null)
-            ?? throw new ArgumentException("nothing visible named " + name);
+        UIController.UIType top = UnityEngine.Object.FindObjectOfType<UIController>().ActiveUI;
+        // Each screen's class is its type's name after "UI".
+        GameObject screen = top == UIController.UIType.Game ? GameScene.Find("HUD")
+            : EngineHost.SceneObjects.First(g => g.GetComponents<Component>().Any(c => c.GetType().Name == "UI" + top));
+        return screen.GetComponentsInChildren<T>().Concat(GameScene.Find("UI Background").GetComponentsInChildren<T>())
+            .FirstOrDefault(c => c.gameObject.name == name) ?? throw new ArgumentException("nothing visible named " + name);
     }
 
     private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);

@@ -397,6 +397,8 @@ public class ScreenTests : TestScene
         Assert.Equal("Hacked", Text("Info Title"));
         Assert.False(Find<Button>("OK").interactable);
         Commands.Click("UI Background");
+        // The menu below takes no press either.
+        Assert.Throws<ArgumentException>(() => Commands.Click("Shop"));
         Assert.Equal(UI.Info, ActiveUI);
         Assert.Empty(EngineHost.Exceptions);
     }
