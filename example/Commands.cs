@@ -184,11 +184,13 @@ public static class Commands
     }
 
     /// <summary>
-    /// The top screen, then each visible label, button and world sprite.
+    /// The top screen and the camera, then each visible label, button, image, slider, toggle and
+    /// world sprite, with where it shows on the screen.
     /// </summary>
     public static void Show()
     {
         Console.WriteLine("ui: " + UnityEngine.Object.FindObjectOfType<UIController>().ActiveUI);
+        Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "camera at ({0:F2}, {1:F2})", Camera.main.transform.position.x, Camera.main.transform.position.y));
         foreach (GameObject gameObject in EngineHost.SceneObjects.Where(g => g.activeInHierarchy))
         {
             if (gameObject.GetComponent<TextMeshProUGUI>() is TextMeshProUGUI label && !string.IsNullOrEmpty(label.text))
@@ -201,10 +203,27 @@ public static class Commands
                 Console.WriteLine("button " + gameObject.name);
             }
 
+            if (gameObject.GetComponent<Image>() is Image image)
+            {
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "image {0} sprite {1} scale ({2:F2}, {3:F2}) fill {4:F2} colour {5}", gameObject.name,
+                    image.sprite?.name ?? "none", gameObject.transform.localScale.x, gameObject.transform.localScale.y, image.fillAmount, Hex(image.color)));
+            }
+
+            if (gameObject.GetComponent<Slider>() is Slider slider)
+            {
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "slider {0}: {1:F2}", gameObject.name, slider.value));
+            }
+
+            if (gameObject.GetComponent<UnityEngine.UI.Toggle>() is UnityEngine.UI.Toggle toggle)
+            {
+                Console.WriteLine("toggle " + gameObject.name + ": " + (toggle.isOn ? "on" : "off"));
+            }
+
             if (gameObject.GetComponent<SpriteRenderer>() is SpriteRenderer sprite && gameObject.GetComponentInParent<RectTransform>() == null)
             {
-                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "sprite {0} {1} at ({2:F2}, {3:F2}) alpha {4:F2}", gameObject.name,
-                    sprite.sprite?.name, gameObject.transform.position.x, gameObject.transform.position.y, sprite.color.a));
+                Vector2 screen = ScreenPoint(gameObject.transform.position);
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "sprite {0} {1} at ({2:F2}, {3:F2}) colour {4} on screen ({5:F0}, {6:F0})", gameObject.name,
+                    sprite.sprite?.name, gameObject.transform.position.x, gameObject.transform.position.y, Hex(sprite.color), screen.x, screen.y));
             }
         }
     }
@@ -224,4 +243,6 @@ public static class Commands
     }
 
     private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+
+    private static string Hex(Color colour) => "#" + string.Concat(new[] { colour.r, colour.g, colour.b, colour.a }.Select(c => ((int)Math.Round(c * 255f)).ToString("X2")));
 }

@@ -9,6 +9,8 @@ public static class Program
     public static void Main(string[] args)
     {
         Application.persistentDataPath = Path.Combine(Environment.CurrentDirectory, "save");
+        // The platform named on the command line, as a build for it would run.
+        Application.platform = args.Length > 0 ? Enum.Parse<RuntimePlatform>(args[0]) : RuntimePlatform.WindowsEditor;
         GameScene.Load();
         Commands.Frames(1);
         string line;
