@@ -9,7 +9,22 @@ using UnityEngine.UI;
 [DisallowMultipleComponent]
 public class UIController : MonoBehaviour
 {
-    public enum UIType { Game, MainMenu, Options, Pause, Shop, IAPShop, GameOver, GameContinue, RateGame, Info, Tutorial, Confirm, Countdown }
+    public enum UIType
+    {
+        Game,
+        MainMenu,
+        Options,
+        Pause,
+        Shop,
+        IAPShop,
+        GameOver,
+        GameContinue,
+        RateGame,
+        Info,
+        Tutorial,
+        Confirm,
+        Countdown
+    }
 
     private UIMainMenu _uiMainMenu;
     private UIOptions _uiOptions;
@@ -78,19 +93,66 @@ public class UIController : MonoBehaviour
         bool hideUIBackground = _uiStack.Count == 1;
         switch (ActiveUI)
         {
-            case UIType.MainMenu: _uiMainMenu.Hide(hideUIBackground); break;
-            case UIType.Options: _uiOptions.Hide(hideUIBackground); break;
-            case UIType.Pause: _uiPause.Hide(hideUIBackground); break;
-            case UIType.Shop: _uiShop.Hide(hideUIBackground); break;
-            case UIType.IAPShop: _uiIAPShop.Hide(hideUIBackground); break;
-            case UIType.GameOver: _uiGameOver.Hide(hideUIBackground); break;
-            case UIType.GameContinue: _uiGameContinue.Hide(hideUIBackground); break;
-            case UIType.RateGame: _uiRateGame.Hide(hideUIBackground); break;
-            case UIType.Info: _uiInfo.Hide(hideUIBackground); break;
-            case UIType.Tutorial: _uiTutorial.Hide(hideUIBackground); break;
-            case UIType.Confirm: _uiConfirm.Hide(hideUIBackground); break;
+            case UIType.MainMenu:
+                {
+                    _uiMainMenu.Hide(hideUIBackground);
+                    break;
+                }
+            case UIType.Options:
+                {
+                    _uiOptions.Hide(hideUIBackground);
+                    break;
+                }
+            case UIType.Pause:
+                {
+                    _uiPause.Hide(hideUIBackground);
+                    break;
+                }
+            case UIType.Shop:
+                {
+                    _uiShop.Hide(hideUIBackground);
+                    break;
+                }
+            case UIType.IAPShop:
+                {
+                    _uiIAPShop.Hide(hideUIBackground);
+                    break;
+                }
+            case UIType.GameOver:
+                {
+                    _uiGameOver.Hide(hideUIBackground);
+                    break;
+                }
+            case UIType.GameContinue:
+                {
+                    _uiGameContinue.Hide(hideUIBackground);
+                    break;
+                }
+            case UIType.RateGame:
+                {
+                    _uiRateGame.Hide(hideUIBackground);
+                    break;
+                }
+            case UIType.Info:
+                {
+                    _uiInfo.Hide(hideUIBackground);
+                    break;
+                }
+            case UIType.Tutorial:
+                {
+                    _uiTutorial.Hide(hideUIBackground);
+                    break;
+                }
+            case UIType.Confirm:
+                {
+                    _uiConfirm.Hide(hideUIBackground);
+                    break;
+                }
             // The countdown hides itself when it ends.
-            case UIType.Countdown: break;
+            case UIType.Countdown:
+                {
+                    break;
+                }
         }
     }
 

@@ -27,7 +27,7 @@ namespace UnityEngine
         /// The keys the host holds down this frame, and those it held the frame before.
         /// </summary>
         public static HashSet<KeyCode> HeldKeys { get; } = new HashSet<KeyCode>();
-        public static HashSet<KeyCode> PreviousKeys { get; } = new HashSet<KeyCode>();
+        internal static HashSet<KeyCode> PreviousKeys { get; } = new HashSet<KeyCode>();
 
         /// <summary>
         /// The touches of this frame, set by the host.
@@ -131,7 +131,7 @@ namespace UnityEngine
         /// <summary>
         /// Calls a message by name on one component, as Unity does, if the component has it.
         /// </summary>
-        public static void Send(Component component, string method, params object[] args)
+        private static void Send(Component component, string method, params object[] args)
         {
             MethodInfo info = FindMethod(component.GetType(), method, args.Length);
             if (info == null)
@@ -277,7 +277,7 @@ namespace UnityEngine
 
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
-            Invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
+            Invokes.RemoveAll(i => i.owner == owner && i.method == method);
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)

@@ -77,10 +77,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -196,7 +192,6 @@ namespace UnityEngine
         }
 
         public Transform transform => gameObject.transform;
-        public string tag => gameObject.tag;
 
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
@@ -231,7 +226,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public void Invoke(string methodName, float time) => EngineHost.AddInvoke(this, methodName, time);
-        public void CancelInvoke() => EngineHost.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => EngineHost.CancelInvoke(this, methodName);
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutine(this, routine, null);

@@ -5,9 +5,8 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
 
-        internal Vector2 Centre => (Vector2)transform.position + offset;
+        internal Vector2 Centre => transform.position;
 
         internal abstract bool Overlaps(Collider2D other);
 

@@ -31,15 +31,11 @@ namespace UnityEngine
     public enum TouchPhase
     {
         Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Stationary
     }
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public TouchPhase phase;
     }
@@ -70,7 +66,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -149,10 +144,6 @@ namespace UnityEngine
     /// </summary>
     public class Sprite : Object
     {
-        public Sprite()
-        {
-        }
-
         public Sprite(string name)
         {
             this.name = name;
@@ -167,16 +158,14 @@ namespace UnityEngine
 
     public enum ParticleSystemStopBehavior
     {
-        StopEmittingAndClear,
-        StopEmitting
+        StopEmittingAndClear
     }
 
     /// <summary>
-    /// Plays for its duration, then stops by itself.
+    /// Plays for half a second, then stops by itself.
     /// </summary>
     public class ParticleSystem : Behaviour
     {
-        public float duration = 0.5f;
         private float _playedFor;
 
         public bool isPlaying { get; private set; }
@@ -200,7 +189,7 @@ namespace UnityEngine
         private void Update()
         {
             _playedFor += Time.deltaTime;
-            if (isPlaying && _playedFor >= duration)
+            if (isPlaying && _playedFor >= 0.5f)
             {
                 isPlaying = false;
             }
@@ -226,12 +215,12 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// What an Animator Controller asset gives: the default state and, for each trigger, the state
-    /// it enters when an int parameter has a value (or always), and how long that clip lasts.
+    /// What an Animator Controller asset gives: for each trigger, the state it enters when an int
+    /// parameter has a value (or always), and how long that clip lasts. Between clips an animator
+    /// with a controller is in "idle".
     /// </summary>
     public class RuntimeAnimatorController : Object
     {
-        public string defaultState = "idle";
         public readonly List<(string trigger, string parameter, int value, string state, float length)> transitions =
             new List<(string trigger, string parameter, int value, string state, float length)>();
     }
@@ -276,7 +265,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { state = _state ?? runtimeAnimatorController?.defaultState };
+            return new AnimatorStateInfo { state = _state ?? (runtimeAnimatorController != null ? "idle" : null) };
         }
 
         private void Update()
@@ -295,10 +284,8 @@ namespace UnityEngine
     public static class JsonUtility
     {
         private static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
-        private static readonly JsonSerializerOptions PrettyOptions = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint) => JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? PrettyOptions : Options);
+        public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), Options);
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, Options);
     }
 

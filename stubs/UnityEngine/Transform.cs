@@ -28,11 +28,7 @@ namespace UnityEngine
             }
         }
 
-        public Transform parent
-        {
-            get => _parent;
-            set => SetParent(value);
-        }
+        public Transform parent => _parent;
 
         public void SetParent(Transform parent) => SetParent(parent, true);
 

@@ -30,7 +30,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
-        public void RemoveAllListeners() => _listeners.Clear();
 
         public void Invoke(T0 arg0)
         {
@@ -100,8 +99,6 @@ namespace UnityEngine.UI
 
         private float _value;
 
-        public float minValue { get; set; }
-        public float maxValue { get; set; } = 1f;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
         /// <summary>
@@ -112,7 +109,7 @@ namespace UnityEngine.UI
             get => _value;
             set
             {
-                float clamped = Mathf.Clamp(value, minValue, maxValue);
+                float clamped = Mathf.Clamp01(value);
                 if (clamped == _value)
                 {
                     return;
@@ -179,10 +176,9 @@ namespace UnityEngine.iOS
         /// <summary>
         /// The system's review prompt; the stand-in prints that it was asked.
         /// </summary>
-        public static bool RequestStoreReview()
+        public static void RequestStoreReview()
         {
             Console.WriteLine("iOS: store review requested");
-            return true;
         }
     }
 }
