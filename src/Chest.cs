@@ -46,6 +46,12 @@ public class Chest : MonoBehaviour
     [Button("Take Damage")]
     public void TakeDamage()
     {
+        // A destroyed chest takes no more hits until SetupChest turns its collider back on.
+        if (!_boxCollider2D.enabled)
+        {
+            return;
+        }
+
         // Each hit removes exactly one point regardless of attacker damage.
         _health--;
 

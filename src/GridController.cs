@@ -186,7 +186,7 @@ public class GridController : MonoBehaviour
                 // still produces WalkRight or WalkUp.
                 if (Mathf.Abs(xDiff) >= Mathf.Abs(yDiff))
                 {
-                    if (xDiff <= 0)
+                    if (xDiff >= 0)
                     {
                         enemy.PerformAction(UnitController.UnitAction.WalkRight);
                     }
@@ -197,7 +197,7 @@ public class GridController : MonoBehaviour
                 }
                 else
                 {
-                    if (yDiff <= 0)
+                    if (yDiff >= 0)
                     {
                         enemy.PerformAction(UnitController.UnitAction.WalkUp);
                     }

@@ -42,11 +42,7 @@ public class MagneticKey : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// This is the 3D trigger callback, so 2D colliders never invoke it and the target is only
-    /// cleared in OnDisable.
-    /// </summary>
-    void OnTriggerExit(Collider other)
+    void OnTriggerExit2D(Collider2D other)
     {
         if (other.transform == _target)
         {

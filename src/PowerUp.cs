@@ -82,6 +82,7 @@ public class PowerUp : MonoBehaviour
         boxDisabled = false;
         // The zero-duration fade sets alpha to 0 first, so a reused object fades in from invisible
         // rather than from the alpha its last fade left.
+        _spriteRenderer.DOKill();
         _spriteRenderer.DOFade(0f, 0f);
         _spriteRenderer.DOFade(1f, 0.5f);
         _boxCollider2D.enabled = true;

@@ -133,8 +133,15 @@ public class TransformPositionAnimator : MonoBehaviour
             }
             yield return new WaitForSeconds(_duration * 2 + _nextAnimationDelay);
         }
-        // Reaching the end of the coroutine calls StopAnimation, which resets to the start and
-        // starts again, so the move repeats whichever way _repeat is set.
-        StopAnimation();
+        // Reaching the end of the coroutine resets to the start; StopAnimation then starts again
+        // when _repeat is set, and ReallyStopAnimation ends the single move.
+        if (_repeat)
+        {
+            StopAnimation();
+        }
+        else
+        {
+            ReallyStopAnimation();
+        }
     }
 }

@@ -22,7 +22,7 @@ public class TransformScalePauseAnimator : MonoBehaviour
         // SetUpdate(true) runs on unscaled time, so the pulse keeps going while the game is paused
         // with timeScale at 0; the loop never ends, as SetLoops(-1) repeats it indefinitely.
         DOTween.Sequence()
-            .Append(transform.DOScale(_animationScale, _duration)).SetEase(_ease).SetUpdate(true)
+            .Append(transform.DOScale(new Vector3(_animationScale.x, _animationScale.y, _sourceScale.z), _duration)).SetEase(_ease).SetUpdate(true)
             .Append(transform.DOScale(_sourceScale, _duration)).SetEase(_ease).SetUpdate(true)
             .SetLoops(-1);
     }

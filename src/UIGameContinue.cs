@@ -58,16 +58,14 @@ public class UIGameContinue : MonoBehaviour
 
         // Unscaled time keeps the countdown running while PauseGame holds the game paused. With 5s
         // max and countUp, 4s left gives 1 - 4/5 = 0.2 fill.
-        _timer -= Time.unscaledDeltaTime;
-        // Once the timer goes below zero nothing more is updated, so the hide must come from the
-        // thresholds below.
+        // Held at zero, so a long frame that steps past the end still reaches the hide below.
+        _timer = Mathf.Max(_timer - Time.unscaledDeltaTime, 0f);
         if (_timer >= 0f)
             if (_countUp)
             {
                 _amount = 1f - (_timer / _maxTime);
                 SetProgressBarAmount(_amount);
-                // Hides just short of full (0.992) because the last frame may step past zero and
-                // skip the exact end value.
+                // Hides just short of full (0.992).
                 if (_amount >= 0.992f)
                     _uiController.UIHide();
             }

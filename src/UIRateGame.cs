@@ -196,8 +196,7 @@ public class UIRateGame : MonoBehaviour
 			} else if (Application.platform == RuntimePlatform.WSAPlayerARM || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerX86) {
 				subject = Application.productName + " Issue - WSA V" + SaveGameController.Instance.SaveGameData.Version;
 			}
-			// Subject and body are not URL-encoded before being passed to OpenURL.
-			Application.OpenURL ("mailto:" + email + "?subject=" + subject + "&body=" + body);
+			Application.OpenURL ("mailto:" + email + "?subject=" + System.Uri.EscapeDataString (subject) + "&body=" + System.Uri.EscapeDataString (body));
 		}
 
 		// Either answer turns the prompt off for good, through CanDisplay's enabled check.

@@ -50,6 +50,7 @@ public class UITutorial : MonoBehaviour
 		if (this._showGameButtonTimer >= 0) {
 			this._showGameButtonTimer -= Time.unscaledDeltaTime;
 			if (this._showGameButtonTimer <= 0) {
+				this._playGameButton.SetActive (true);
 			}
 		}
 	}
@@ -69,7 +70,7 @@ public class UITutorial : MonoBehaviour
 		this._worldController.ClearGame ();
 		// The timer counts down in unscaled time, so it keeps running while timeScale is 0.
 		this._showGameButtonTimer = 2.5f;
-		this._playGameButton.SetActive (true);
+		this._playGameButton.SetActive (false);
 	}
 
 	public void Hide (bool hideUIBackground)

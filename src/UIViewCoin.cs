@@ -30,9 +30,8 @@ public class UIViewCoin : MonoBehaviour
 
 	public void UpdateCoinText (float duration)
 	{
-		// StopCoroutine receives a new enumerator rather than the one that is running, so an
-		// earlier count is not stopped by this call.
-		StopCoroutine (CoinCountToTarget (SaveGameController.Instance.SaveGameData.Coin, duration));
+		// Stops a count still running, so its older target cannot overwrite this one.
+		StopAllCoroutines ();
 		StartCoroutine (CoinCountToTarget (SaveGameController.Instance.SaveGameData.Coin, duration));
 	}
 

@@ -23,16 +23,15 @@ public class UIViewScore : MonoBehaviour
 
 	private void Start ()
 	{
-		this._scoreText.text = string.Format ("{0:n0}", SaveGameController.Instance.SaveGameData.Score);
+		this._scoreText.text = "Score: " + string.Format ("{0:n0}", SaveGameController.Instance.SaveGameData.Score);
 
 		this._scoreAmount = SaveGameController.Instance.SaveGameData.Score;
 	}
 
 	public void UpdateScoreText (float duration)
 	{
-		// StopCoroutine receives a new enumerator here, so a count already running is not stopped
-		// by this call.
-		StopCoroutine (ScoreCountToTarget (SaveGameController.Instance.SaveGameData.Score, duration));
+		// Stops a count still running, so its older target cannot overwrite this one.
+		StopAllCoroutines ();
 		StartCoroutine (ScoreCountToTarget (SaveGameController.Instance.SaveGameData.Score, duration));
 	}
 

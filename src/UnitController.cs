@@ -523,7 +523,7 @@ public class UnitController : MonoBehaviour
     public void StopAnimatingGhostCrown()
     {
         _ghostCrown.gameObject.SetActive(false);
-        _ghostCrown.DOKill(true);
+        _ghostCrown.transform.DOKill(true);
     }
 
     public bool DidYouTapOnThisCrown(Vector3 tapLocation, float buffer)
@@ -652,7 +652,7 @@ public class UnitController : MonoBehaviour
 
         // Determine whether the player is closer up/down or right/left
         // If right/left, determine whether the player is left or right,... etc.
-        if (xMagnitude <= yMagnitude)
+        if (xMagnitude >= yMagnitude)
         {
             if (playerLocation.x - _transform.position.x > 0)
             {

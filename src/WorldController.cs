@@ -218,6 +218,7 @@ public class WorldController : MonoBehaviour
         PoolController.Instance.ReturnAllPooledObjects();
 
         _enemyList.Clear();
+        _gemList.Clear();
         for (int i = 0; i < _chestList.Count; i++)
         {
             _chestList[i].SetupChest();

@@ -39,6 +39,7 @@ public class FieldTests : TestScene
     {
         Commands.Click("Play");
         Assert.Equal(UIController.UIType.Tutorial, ActiveUI);
+        Seconds(2.6f);
         Commands.Click("Start");
         Assert.Equal(UIController.UIType.Countdown, ActiveUI);
         Assert.Equal("3", Find<TextMeshProUGUI>("Countdown Number").text);

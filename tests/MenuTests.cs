@@ -69,6 +69,12 @@ public class MenuTests : TestScene
         Assert.True(seen.scale == 1f && seen.green == 1f && !seen.flashed);
         Assert.Equal(At("Banner End").position.x, seen.bannerX, 1);
 
+        // Without repeat the banner makes one move and then stays at its start.
+        typeof(TransformPositionAnimator).GetField("_repeat", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Find<TransformPositionAnimator>("Banner Knight"), false);
+        Commands.Call("Banner Knight", "StopAnimation", null);
+        Seconds(3.1f);
+        Assert.Equal(At("Banner Start").position.x, Watch(3f).bannerX, 1);
+
         foreach (string name in new[] { "Play", "Remove Ads", "Cross Promotion" })
         {
             Commands.Call(name, "StartAnimation", null);

@@ -15,6 +15,7 @@ public class PlayerTests : TestScene
     static float Alpha(GameObject c) => c.GetComponent<SpriteRenderer>().color.a;
     static bool State(UC u, string name) => u.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(name);
     static bool Shown(string name) => GameScene.Find(name).activeSelf;
+    static Vector3[] CrownScales() => EngineHost.SceneObjects.Where(g => g.name == "Ghost Crown").Select(g => g.transform.localScale).ToArray();
     static int Crowns() => EngineHost.SceneObjects.Count(g => g.name == "Ghost Crown" && g.activeInHierarchy);
     static string[] Texts() => EngineHost.SceneObjects.Where(g => g.GetComponent<FloatingText>()).Select(g => g.GetComponent<TextMeshProUGUI>().text).ToArray();
     static void TapCrown(UC u) => Commands.Touch(Commands.ScreenPoint(u.GhostCrownRectTransform.position), 1);
@@ -128,6 +129,9 @@ public class PlayerTests : TestScene
         Assert.Equal(1f, Time.timeScale);
         Assert.False(Shown("Pause Text"));
         Assert.Equal(0, Crowns());
+        Vector3[] scales = CrownScales();
+        Frames(10);
+        Assert.Equal(scales, CrownScales());
         Assert.Equal(target, knight.transform.position);
         Assert.Equal(alive, Enemies().Length);
         Assert.Empty(EngineHost.Exceptions);

@@ -115,14 +115,20 @@ public class ScreenTests : TestScene
     }
 
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void NoOrTheTimerEndsTheGame(bool waitOut)
+    [InlineData(false, false)]
+    [InlineData(true, false)]
+    [InlineData(true, true)] // a long last frame steps past the end
+    public void NoOrTheTimerEndsTheGame(bool waitOut, bool hitch)
     {
         Play();
         BreakChests();
         Seconds(0.7f);
-        if (waitOut)
+        if (hitch)
+        {
+            Seconds(4f);
+            EngineHost.Step(0.5f);
+        }
+        else if (waitOut)
         {
             Seconds(4.4f);
         }
@@ -204,6 +210,7 @@ public class ScreenTests : TestScene
         pause.onClick.Invoke();
         Assert.Equal(UI.MainMenu, ActiveUI);
         Commands.Click("Play");
+        Seconds(2.6f);
         Commands.Click("Start");
         pause.onClick.Invoke();
         Assert.Equal(UI.Countdown, ActiveUI);
@@ -303,6 +310,16 @@ public class ScreenTests : TestScene
         Assert.Equal(UI.Info, ActiveUI);
         Assert.Equal("Purchase", Text("Info Title"));
         Assert.Equal(0, Save.Coin);
+
+        // A shop purchase shown at once while a count still runs keeps the newer total.
+        Commands.Click("OK");
+        Save.Coin = 300;
+        Commands.Click("Buy First Item");
+        Commands.Click("Back");
+        Commands.Click("Shop");
+        Commands.Click("Crown 1");
+        Seconds(0.3f);
+        Assert.Equal("100", Text("Coins"));
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -349,7 +366,9 @@ public class ScreenTests : TestScene
         Assert.True(submit.interactable);
         Assert.NotEqual(Find<Image>("Second Star").color, Find<Image>("Third Star").color);
         Commands.Click("Submit");
-        Assert.Contains("OpenURL: mailto:", Output);
+        string mail = Output.Split('\n').Single(l => l.StartsWith("OpenURL: mailto:")).TrimEnd('\r');
+        Assert.EndsWith("&body=Please%20tell%20us%20your%20issue%3A%20", mail);
+        Assert.DoesNotContain(" ", mail.Substring("OpenURL: ".Length));
         Assert.False(Save.UIRateGameEnabled);
         Assert.Equal(UI.GameOver, ActiveUI);
 

@@ -44,13 +44,14 @@ public abstract class TestScene : IDisposable
     protected static UIController.UIType ActiveUI => Only<UIController>().ActiveUI;
 
     /// <summary>
-    /// Main menu's Play, then the tutorial's Start on a first game, and the countdown.
+    /// Main menu's Play, then the tutorial's Start once it shows on a first game, and the countdown.
     /// </summary>
     protected void Play()
     {
         Commands.Click("Play");
         if (ActiveUI == UIController.UIType.Tutorial)
         {
+            Seconds(2.6f);
             Commands.Click("Start");
         }
 

@@ -230,6 +230,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutine(this, routine, null);
         public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutine(this, null, routine);
+        public void StopAllCoroutines() => EngineHost.StopCoroutine(this, null, null);
     }
 
     public class ScriptableObject : Object
