@@ -535,11 +535,11 @@ public class GridController : MonoBehaviour
                 int otherVecX = chestIndexList[i] % 10;
                 int otherVecY = ((chestIndexList[i] - (chestIndexList[i] % 10)) / 10);
 
-                int tempMaybe = (Mathf.Abs(currentVecX - otherVecX)) + (Mathf.Abs(currentVecY - otherVecY));
+                int distance = (Mathf.Abs(currentVecX - otherVecX)) + (Mathf.Abs(currentVecY - otherVecY));
 
-                if (tempMaybe < minDistance)
+                if (distance < minDistance)
                 {
-                    minDistance = tempMaybe;
+                    minDistance = distance;
                     minIndex = chestIndexList[i];
                 }
             }
@@ -554,12 +554,12 @@ public class GridController : MonoBehaviour
     /// <summary>
     /// Linear membership test over the filtered neighbour list.
     /// </summary>
-    private bool CheckIfAdjacentEmptySquare(List<int> tempSqures, int desiredIndex)
+    private bool CheckIfAdjacentEmptySquare(List<int> tempSquares, int desiredIndex)
     {
 
-        for (int i = 0; i < tempSqures.Count; i++)
+        for (int i = 0; i < tempSquares.Count; i++)
         {
-            if (tempSqures[i] == desiredIndex)
+            if (tempSquares[i] == desiredIndex)
             {
                 return true;
             }

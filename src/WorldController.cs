@@ -62,19 +62,19 @@ public class WorldController : MonoBehaviour
     {
         if(_uiController.ActiveUI == UIController.UIType.Game)
         {
-            // End game if no important vases are left anywhere
-            bool worthyVasesRemain = false;
+            // End game if no important chests are left anywhere
+            bool worthyChestsRemain = false;
             for (int i = 0; i < _chestList.Count; i++)
             {
                 // The loop does not stop at the first worthy chest, so every chest is queried each
                 // frame.
                 if (_chestList[i].IsWorthMovingTowards())
                 {
-                    worthyVasesRemain = true;
+                    worthyChestsRemain = true;
                 }
             }
 
-            if (!worthyVasesRemain)
+            if (!worthyChestsRemain)
             {
                 // Guards the game-over sequence so it runs only once; the chest check keeps
                 // failing every frame until the UI changes.
