@@ -145,10 +145,9 @@ public class GameController : MonoBehaviour
         }
 
         _shakingCamera = true;
-        Camera camera = Camera.main;
         // The flag clears only in OnComplete, so a shake tween killed before completing blocks all
         // later shakes.
-        camera.DOShakePosition(duration, strength, vibrato, randomness).OnComplete(DoneShaking);
+        Camera.main.DOShakePosition(duration, strength, vibrato, randomness).OnComplete(DoneShaking);
     }
 
     public void RateGame()

@@ -240,14 +240,13 @@ public class PlayerController : MonoBehaviour
         // are opposite corners.
         _currentlyControlledUnit.GhostCrownRectTransform.GetWorldCorners(corners);
 
-        Vector3 point = tapLocation;
         // This compares the quaternion's y component, not an angle. When it is nonzero the unit is
         // mirrored, so corners[0] has the larger x.
         if(_currentlyControlledUnitTransform.rotation.y == 0)
         {
             // The 0.1 world-unit margin widens the hit box only in the unmirrored case.
-            if(corners[0].x - 0.1f <= point.x && corners[2].x + 0.1f >= point.x &&
-            corners[0].y - 0.1f <= point.y && corners[2].y + 0.1f >= point.y)
+            if(corners[0].x - 0.1f <= tapLocation.x && corners[2].x + 0.1f >= tapLocation.x &&
+            corners[0].y - 0.1f <= tapLocation.y && corners[2].y + 0.1f >= tapLocation.y)
             {
                 _worldController.StartCrownSwap();
                 return true;
@@ -255,8 +254,8 @@ public class PlayerController : MonoBehaviour
         }
         else
         {
-            if (corners[2].x <= point.x && corners[0].x >= point.x &&
-            corners[0].y <= point.y && corners[2].y >= point.y)
+            if (corners[2].x <= tapLocation.x && corners[0].x >= tapLocation.x &&
+            corners[0].y <= tapLocation.y && corners[2].y >= tapLocation.y)
             {
                 _worldController.StartCrownSwap();
                 return true;

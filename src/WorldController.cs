@@ -549,7 +549,7 @@ public class WorldController : MonoBehaviour
     {
         // Taller aspect ratios, height at least 0.7 of width, get the wider orthographic size of
         // 12.
-        if ((float)Screen.height / (float)Screen.width >= 0.7f)
+        if ((float)Screen.height / Screen.width >= 0.7f)
         {
             Camera.main.orthographicSize = 12f;
         }
