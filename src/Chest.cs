@@ -79,7 +79,7 @@ public class Chest : MonoBehaviour
         // The red-then-white flash is tweened on color, which also sets alpha back to 1, so it can
         // interrupt the fade that runs on a destroyed chest.
         Sequence sequence = DOTween.Sequence();
-        sequence.Append(_spriteRenderer.DOColor(ColorExtension.HexToColor("#FF0000FF"), 0.1f));
+        sequence.Append(_spriteRenderer.DOColor(ColorExtension.Red, 0.1f));
         sequence.Append(_spriteRenderer.DOColor(ColorExtension.White, 0.1f));
     }
 

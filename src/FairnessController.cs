@@ -13,8 +13,8 @@ public class FairnessController : MonoBehaviour
 
     [SerializeField] private int _targetScore;
 
-	[SerializeField, RangeAttribute(0.1f, 0.6f)] private float _maximumFairnessModifier = 0.2f;
-    [SerializeField, RangeAttribute(5, 15)] private int _maximumConsecutiveGames = 7;
+	[SerializeField, Range(0.1f, 0.6f)] private float _maximumFairnessModifier = 0.2f;
+    [SerializeField, Range(5, 15)] private int _maximumConsecutiveGames = 7;
 
     [Space]
 	[SerializeField, ReadOnly] private int _consecutiveGamesCounter;
@@ -118,7 +118,7 @@ public class FairnessController : MonoBehaviour
 		float tempBase = 0;
 		float summation = 0;
 		
-		while (0.001f * summation < maximumFairnessModifier)
+		while (_delta * summation < maximumFairnessModifier)
 		{
 			tempBase += 0.1f;
 			summation = 0;
